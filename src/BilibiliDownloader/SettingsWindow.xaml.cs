@@ -1,0 +1,41 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace BilibiliDownloader {
+    /// <summary>
+    /// SettingsWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class SettingsWindow : Window {
+        public SettingsWindow() {
+            this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+            // InitView runs after InitializeComponent because the named controls exist only once
+            // the XAML is loaded.
+            InitializeComponent();
+            InitView();
+        }
+
+        private void WindowClosing(object sender, System.ComponentModel.CancelEventArgs e) {
+            
+        }
+
+        private void InitView() {
+            int downloadThread = Core.Settings.GetDownloadThread();
+            nameDownloadThread.Text = downloadThread.ToString();
+            bool isLiftingOfRegion = Core.Settings.IsLiftingOfRegion();
+            nameLiftingOfRegion.IsChecked = isLiftingOfRegion;
+
+        }
+
+        private void AllowButtonClick(object sender, RoutedEventArgs e) {
+            Core.Settings.SetDownloadThread(int.Parse(nameDownloadThread.Text));
+            // IsChecked is a nullable bool, so comparing with true turns null into false.
+            Core.Settings.SetLiftingOfRegion(nameLiftingOfRegion.IsChecked == true);
+            this.Close();
+        }
+
+        private void CancelButtonClick(object sender, RoutedEventArgs e) {
+            // Closes without writing anything, so edits made in the window are discarded.
+            this.Close();
+        }
+    }
+}
