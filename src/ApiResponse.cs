@@ -1,14 +1,14 @@
 #pragma warning disable 1591
 
 /// <summary>
-/// Envelope of code, message, ttl and a SessionData payload. Every member stays zero or null until
+/// Envelope of code, message, ttl and an AuthState payload. Every member stays zero or null until
 /// set, so callers reading data must handle null.
 /// </summary>
 public sealed class ApiResponse
 {
     private int responseCode;
 
-    private SessionData responseData;
+    private AuthState responseData;
 
     private string responseMessage;
 
@@ -30,7 +30,7 @@ public sealed class ApiResponse
         }
     }
 
-    public SessionData data
+    public AuthState data
     {
         get
         {

@@ -85,6 +85,16 @@ namespace BilibiliDownloader
             downloadThreadNumber = 0;
         }
 
+        private void LoginButtonClick(object sender, RoutedEventArgs e)
+        {
+            new LoginWindow() { Owner = this }.ShowDialog();
+        }
+
+        private void SettingsButtonClick(object sender, RoutedEventArgs e)
+        {
+            new SettingsWindow() { Owner = this }.ShowDialog();
+        }
+
 
         /// <summary>
         /// Validates the link on the UI thread, then fetches metadata and stream info on a
@@ -549,7 +559,7 @@ namespace BilibiliDownloader
         /// </summary>
         private string GetVideoId(string url)
         {
-            string[] elements = url.Split('/');
+            string[] elements = url.Split('?')[0].Split('/');
             string last = elements[elements.Length - 1];
             if (last == "")
                 return elements[elements.Length - 2];

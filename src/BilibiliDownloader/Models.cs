@@ -4,107 +4,6 @@ using System.ComponentModel;
 namespace BilibiliDownloader
 {
     /// <summary>
-    /// One page of a video, shown as a row in the list. Every setter raises PropertyChanged on each
-    /// assignment, even when the new value equals the old one.
-    /// </summary>
-    public class VideoDataForUI : INotifyPropertyChanged
-    {
-        private string bvid;
-        private long cid;
-        private string name;
-        /// <summary>
-        /// Duration and Dimension are kept as display text. Nothing here parses or checks them.
-        /// </summary>
-        private string duration;
-        private string dimension;
-        private int page;
-
-        /// <summary>
-        /// This stays null until something subscribes. The setters use ?.Invoke, so assignments
-        /// made before that raise nothing and do not throw.
-        /// </summary>
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        public string Bvid
-        {
-            get => bvid;
-            set
-            {
-                bvid = value;
-                // nameof keeps the reported name equal to the property name if the property is
-                // renamed.
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Bvid)));
-            }
-        }
-
-        public long Cid
-        {
-            get => cid;
-            set
-            {
-                cid = value;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Cid)));
-            }
-        }
-
-        public string Name
-        {
-            get => name;
-            set
-            {
-                name = value;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Name)));
-            }
-        }
-
-        public string Duration
-        {
-            get => duration;
-            set
-            {
-                duration = value;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Duration)));
-            }
-        }
-
-        public string Dimension
-        {
-            get => dimension;
-            set
-            {
-                dimension = value;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Dimension)));
-            }
-        }
-
-        public int Page
-        {
-            get => page;
-            set
-            {
-                page = value;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Page)));
-            }
-        }
-
-        /// <summary>
-        /// Leaves every string null and sets Cid and Page to zero.
-        /// </summary>
-        public VideoDataForUI() { }
-        /// <summary>
-        /// Writes the backing fields directly, so building an item raises no change notifications.
-        /// </summary>
-        public VideoDataForUI(string bvid, long cid, string name, string duration, string dimension, int page)
-        {
-            this.bvid = bvid;
-            this.cid = cid;
-            this.name = name;
-            this.duration = duration;
-            this.dimension = dimension;
-            this.page = page;
-        }
-    }
-    /// <summary>
     /// The video chosen for download. It has no constructor of its own, so both URL lists stay null
     /// until they are assigned.
     /// </summary>
@@ -252,5 +151,50 @@ namespace BilibiliDownloader
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Page)));
             }
         }
+    }
+
+    /// <summary>
+    /// The job a worker thread of MainWindow is running; Idle lets the next one start.
+    /// </summary>
+    public enum ThreadStatus
+    {
+        Idle,
+        Starting,
+        ChangeVideo,
+        ChangeResolution,
+        AddAll,
+        Downloading
+    }
+
+    /// <summary>
+    /// The kind of link typed in: a video (BV...), a bangumi season (ss...), or neither.
+    /// </summary>
+    public enum VideoType
+    {
+        Unknown,
+        Video,
+        Bangumi
+    }
+
+    /// <summary>
+    /// One entry of the resolution combo: the site's description and its quality number.
+    /// </summary>
+    public class Resolution
+    {
+        public string description { get; set; }
+        public int quality { get; set; }
+    }
+
+    /// <summary>
+    /// One entry of the video or audio track combo; urls holds the base URL and then the backups.
+    /// </summary>
+    public class VideoTrack
+    {
+        public string id { get; set; }
+        public string display { get; set; }
+        public string codecs { get; set; }
+        public string frameRate { get; set; }
+        public long fileSize { get; set; }
+        public List<string> urls { get; set; }
     }
 }
