@@ -9,7 +9,11 @@ namespace Core.Tests
         [Fact]
         public void SettingsAreDefaultsWhenMissingAndKeptOnceSet()
         {
-            File.Delete(Path.Combine(AppContext.BaseDirectory, "config", "settings.json"));
+            string settingsFile = Path.Combine(AppContext.BaseDirectory, "config", "settings.json");
+            if (File.Exists(settingsFile))
+            {
+                File.Delete(settingsFile);
+            }
             Assert.Equal(4, Settings.GetDownloadThread());
             Assert.False(Settings.IsLiftingOfRegion());
 
