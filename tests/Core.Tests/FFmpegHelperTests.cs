@@ -20,7 +20,7 @@ namespace Core.Tests
             Directory.Delete(folder, true);
         }
 
-        private static string Run(string fileName, params string[] arguments)
+        internal static string Run(string fileName, params string[] arguments)
         {
             ProcessStartInfo startInfo = new ProcessStartInfo(fileName, arguments) { RedirectStandardOutput = true, RedirectStandardError = true };
             using (Process process = Process.Start(startInfo))
