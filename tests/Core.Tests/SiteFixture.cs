@@ -14,7 +14,7 @@ namespace Core.Tests
     /// </summary>
     public sealed class SiteFixture : IDisposable
     {
-        public readonly SiteServer Server = new SiteServer();
+        private readonly SiteServer server = new SiteServer();
 
         public SiteFixture()
         {
@@ -22,13 +22,13 @@ namespace Core.Tests
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            Environment.SetEnvironmentVariable("BILI_HOST", Server.Start(port));
+            Environment.SetEnvironmentVariable("BILI_HOST", server.Start(port));
         }
 
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("BILI_HOST", null);
-            Server.Dispose();
+            server.Dispose();
         }
     }
 
