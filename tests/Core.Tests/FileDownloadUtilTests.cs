@@ -10,13 +10,18 @@ using Xunit;
 namespace Core.Tests
 {
     [Collection("Site")]
-    public class FileDownloadUtilTests
+    public class FileDownloadUtilTests : IDisposable
     {
         private const string Referer = "https://www.bilibili.com/video/BV1Gs411m7Pb";
 
         private readonly string folder = Directory.CreateTempSubdirectory().FullName;
         private readonly List<int> progress = new List<int>();
         private (bool isSuccess, string path, string msg) finish;
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
 
         private void Download(string url, string fileName)
         {
@@ -40,7 +45,6 @@ namespace Core.Tests
                 Assert.Equal(await client.GetByteArrayAsync(url), File.ReadAllBytes(finish.path));
             Assert.Equal(100, progress.Last());
             Assert.Equal(progress.OrderBy(it => it), progress);
-            Directory.Delete(folder, true);
         }
 
         [Fact]
@@ -51,7 +55,6 @@ namespace Core.Tests
             Assert.False(finish.isSuccess);
             Assert.NotEmpty(finish.msg);
             Assert.Empty(Directory.GetFiles(folder));
-            Directory.Delete(folder, true);
         }
 
         [Fact]
@@ -65,7 +68,6 @@ namespace Core.Tests
             Assert.True(FFmpegHelper.MergeVideo(Path.Combine(folder, "video.m4s"), Path.Combine(folder, "audio.m4s"), merged));
 
             Assert.Equal("video\naudio", FFmpegHelperTests.Run("ffprobe", "-v", "error", "-show_entries", "stream=codec_type", "-of", "csv=p=0", merged).Trim());
-            Directory.Delete(folder, true);
         }
     }
 }
