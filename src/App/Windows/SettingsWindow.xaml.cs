@@ -31,6 +31,7 @@ namespace App.Windows
         {
             WindowStartupLocation = WindowStartupLocation.CenterScreen;
             this.InitializeComponent();
+            FillQualityOptions();
             LoadSettings();
         }
 
