@@ -36,10 +36,12 @@ namespace BilibiliDownloader {
                     if (!loginUrl.status) {
                         this.Close();
                         MessageBox.Show("出现一些错误！", "提示");
+                        return;
                     }
                     nameLoginQRCode.Source = Login.GetLoginQRCode(loginUrl.data.url);
                     Console.WriteLine(loginUrl.data.url + "\n");
                 }));
+                if (!loginUrl.status) return;
 
                 while (true) {
                     // Polls the login status once per second.

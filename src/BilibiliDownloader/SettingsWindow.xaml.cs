@@ -27,7 +27,11 @@ namespace BilibiliDownloader {
         }
 
         private void AllowButtonClick(object sender, RoutedEventArgs e) {
-            Core.Settings.SetDownloadThread(int.Parse(nameDownloadThread.Text));
+            if (!int.TryParse(nameDownloadThread.Text, out int downloadThread) || downloadThread < 1) {
+                MessageBox.Show("请输入正确的下载线程数！", "提示");
+                return;
+            }
+            Core.Settings.SetDownloadThread(downloadThread);
             // IsChecked is a nullable bool, so comparing with true turns null into false.
             Core.Settings.SetLiftingOfRegion(nameLiftingOfRegion.IsChecked == true);
             this.Close();
