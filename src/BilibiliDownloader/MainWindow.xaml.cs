@@ -31,9 +31,9 @@ namespace BilibiliDownloader
         // 当前线程的状态
         private ThreadStatus threadStatus;
         // 正在添加全部视频的线程数量
-        private int addAllThreadNumber;
+        private volatile int addAllThreadNumber;
         // 正在下载视频的线程数量
-        private int downloadThreadNumber;
+        private volatile int downloadThreadNumber;
         // 窗口是否已关闭
         private bool isClosed;
 
@@ -121,9 +121,9 @@ namespace BilibiliDownloader
 
             Thread t = new Thread(() =>
             {
-                // threadStatus is the only guard against overlapping jobs; every worker checks it
-                // first and sets it back to Idle when done.
-                if (threadStatus != ThreadStatus.Idle)
+                // threadStatus is the only guard against overlapping jobs; every worker claims it
+                // from Idle in one atomic step and sets it back to Idle when done.
+                if (Interlocked.CompareExchange(ref threadStatus, ThreadStatus.Starting, ThreadStatus.Idle) != ThreadStatus.Idle)
                 {
                     this.Dispatcher.Invoke(() =>
                     {
@@ -131,7 +131,6 @@ namespace BilibiliDownloader
                     });
                     return;
                 }
-                threadStatus = ThreadStatus.Starting;
 
                 if (!isClosed)
                 {
@@ -178,7 +177,7 @@ namespace BilibiliDownloader
 
             Thread t = new Thread(() =>
             {
-                if (threadStatus != ThreadStatus.Idle)
+                if (Interlocked.CompareExchange(ref threadStatus, ThreadStatus.ChangeVideo, ThreadStatus.Idle) != ThreadStatus.Idle)
                 {
                     this.Dispatcher.Invoke(() =>
                     {
@@ -187,7 +186,6 @@ namespace BilibiliDownloader
                     });
                     return;
                 }
-                threadStatus = ThreadStatus.ChangeVideo;
 
                 if (!isClosed)
                 {
@@ -245,7 +243,7 @@ namespace BilibiliDownloader
 
             Thread t = new Thread(() =>
             {
-                if (threadStatus != ThreadStatus.Idle)
+                if (Interlocked.CompareExchange(ref threadStatus, ThreadStatus.ChangeResolution, ThreadStatus.Idle) != ThreadStatus.Idle)
                 {
                     this.Dispatcher.Invoke(() =>
                     {
@@ -253,7 +251,6 @@ namespace BilibiliDownloader
                     });
                     return;
                 }
-                threadStatus = ThreadStatus.ChangeResolution;
 
                 if (!isClosed)
                 {
@@ -601,8 +598,8 @@ namespace BilibiliDownloader
         }
 
         /// <summary>
-        /// Queues the selected part with the tracks chosen in the combos. Assumes all three combos
-        /// have a selection.
+        /// Queues the selected part with the tracks chosen in the combos; nothing is queued unless
+        /// all three combos have a selection.
         /// </summary>
         private void AddButtonClick(object sender, RoutedEventArgs e)
         {
@@ -622,6 +619,8 @@ namespace BilibiliDownloader
             string duration = videoData.Duration;
             VideoTrack videoTrack = nameComboVideoTrack.SelectedItem as VideoTrack;
             VideoTrack audioTrack = nameComboAudioTrack.SelectedItem as VideoTrack;
+            if (videoTrack == null || audioTrack == null || nameComboResolution.SelectedItem == null)
+                return;
             // The size label is the video plus audio size in MiB.
             long fileSize = videoTrack.fileSize + audioTrack.fileSize;
             string strFileSize = string.Format("{0}mb", fileSize / 1024f / 1024f);
@@ -665,7 +664,7 @@ namespace BilibiliDownloader
         {
             Thread t = new Thread(() =>
             {
-                if (threadStatus != ThreadStatus.Idle)
+                if (Interlocked.CompareExchange(ref threadStatus, ThreadStatus.AddAll, ThreadStatus.Idle) != ThreadStatus.Idle)
                 {
                     this.Dispatcher.Invoke(() =>
                     {
@@ -673,7 +672,6 @@ namespace BilibiliDownloader
                     });
                     return;
                 }
-                threadStatus = ThreadStatus.AddAll;
                 if (!isClosed)
                 {
                     this.Dispatcher.Invoke(() =>
@@ -688,14 +686,13 @@ namespace BilibiliDownloader
 
                 foreach (SelectedVideo videoData in selectedVideos)
                 {
-                    // A busy-wait until a slot is free; the counter is raised inside the new
-                    // thread, so several threads can start before it is seen.
+                    // A busy-wait until a slot is free; the counter is raised before the new
+                    // thread starts, so the next pass already sees it.
                     while (addAllThreadNumber >= MAX_THREAD_NUMBER)
                     { }
+                    Interlocked.Increment(ref addAllThreadNumber);
                     Thread th = new Thread(() =>
                     {
-
-                        addAllThreadNumber++;
 
                         long videoFileSize = 0;
                         foreach (string url in videoData.VideoUrls)
@@ -715,7 +712,7 @@ namespace BilibiliDownloader
                         string strFileSize = string.Format("{0}mb", fileSize / 1024f / 1024f);
                         selectedVideos[selectedVideos.IndexOf(videoData)].FileSize = strFileSize;
 
-                        addAllThreadNumber--;
+                        Interlocked.Decrement(ref addAllThreadNumber);
                         return;
                     });
                     th.IsBackground = true;
@@ -837,7 +834,7 @@ namespace BilibiliDownloader
 
             Thread t = new Thread(() =>
             {
-                if (threadStatus != ThreadStatus.Idle)
+                if (downloadThreadNumber != 0 || Interlocked.CompareExchange(ref threadStatus, ThreadStatus.Downloading, ThreadStatus.Idle) != ThreadStatus.Idle)
                 {
                     this.Dispatcher.Invoke(() =>
                     {
@@ -845,24 +842,23 @@ namespace BilibiliDownloader
                     });
                     return;
                 }
-                threadStatus = ThreadStatus.Downloading;
                 
                 foreach (SelectedVideo video in selectedVideos)
                 {
                     while (downloadThreadNumber >= MAX_DOWNLOAD_THREAD_NUMBER)
                     { }
+                    Interlocked.Increment(ref downloadThreadNumber);
                     Thread th = new Thread(() =>
                     {
-                        downloadThreadNumber++;
                         DownloadOne(video, path);
-                        downloadThreadNumber--;
+                        Interlocked.Decrement(ref downloadThreadNumber);
                     });
                     th.IsBackground = true;
                     th.Start();
                 }
 
                 // Status returns to Idle once every thread has been started, while downloads may
-                // still be running.
+                // still be running; until they end, downloadThreadNumber keeps another download out.
                 threadStatus = ThreadStatus.Idle;
                 return;
             });
@@ -877,6 +873,8 @@ namespace BilibiliDownloader
         private void DownloadOne(SelectedVideo video, string path)
         {
             FileDownloadUtil videoFdu = new FileDownloadUtil();
+            videoFdu.ProgressChanged += new FileDownloadUtil.ProgressChangedHandler(FileProgressChanged);
+            videoFdu.DownloadFinish += new FileDownloadUtil.DownloadFinishHandler(FileDownloadFinish);
             string videoName = ToFileName("video-" + video.Name + "-" + video.VideoCodec + "-" + video.AudioCodec + "-" + video.Resolution);
             foreach (string url in video.VideoUrls)
             {
@@ -884,10 +882,6 @@ namespace BilibiliDownloader
 
                 for (int i = 0; i < 3; i++)
                 {
-                    // Handlers are attached again on every attempt, so each retry adds another
-                    // subscription to the same instance.
-                    videoFdu.ProgressChanged += new FileDownloadUtil.ProgressChangedHandler(FileProgressChanged);
-                    videoFdu.DownloadFinish += new FileDownloadUtil.DownloadFinishHandler(FileDownloadFinish);
                     videoFdu.Download();
 
                     if (File.Exists(path + "/" + videoName))
@@ -898,6 +892,8 @@ namespace BilibiliDownloader
             }
 
             FileDownloadUtil audioFdu = new FileDownloadUtil();
+            audioFdu.ProgressChanged += new FileDownloadUtil.ProgressChangedHandler(FileProgressChanged);
+            audioFdu.DownloadFinish += new FileDownloadUtil.DownloadFinishHandler(FileDownloadFinish);
             string audioName = ToFileName("audio-" + video.Name + "-" + video.VideoCodec + "-" + video.AudioCodec + "-" + video.Resolution);
             foreach (string url in video.AudioUrls)
             {
@@ -905,8 +901,6 @@ namespace BilibiliDownloader
 
                 for (int i = 0; i < 3; i++)
                 {
-                    audioFdu.ProgressChanged += new FileDownloadUtil.ProgressChangedHandler(FileProgressChanged);
-                    audioFdu.DownloadFinish += new FileDownloadUtil.DownloadFinishHandler(FileDownloadFinish);
                     audioFdu.Download();
                     if (File.Exists(path + "/" + audioName))
                         break;
