@@ -112,7 +112,7 @@ namespace BilibiliDownloader
             // The id is the last path segment without a query string, or the segment before a
             // trailing '/'.
             string id = GetVideoId(inputUrl);
-            VideoType videoType = IsVideoType(inputUrl);
+            VideoType videoType = GetVideoType(inputUrl);
             if (videoType == VideoType.Unknown)
             {
                 MessageBox.Show("未知的URL，请重新输入！", "提示");
@@ -567,7 +567,7 @@ namespace BilibiliDownloader
         /// <summary>
         /// Only https links on the www host are recognised; any other form yields Unknown.
         /// </summary>
-        private VideoType IsVideoType(string url)
+        private VideoType GetVideoType(string url)
         {
             if (url.Contains("https://www.bilibili.com/video/BV"))
                 return VideoType.Video;
