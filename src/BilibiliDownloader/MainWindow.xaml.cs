@@ -348,8 +348,7 @@ namespace BilibiliDownloader
                             string duration = "N/A";
                             // The episode title is used as the page number only when it parses as
                             // an integer; otherwise page stays 0.
-                            int page = 0;
-                            int.TryParse(videoPage.title, out page);
+                            int.TryParse(videoPage.title, out int page);
                             VideoDataForUI videoData = new VideoDataForUI(videoPage.bvid, videoPage.cid, videoPage.share_copy, duration, string.Format("{0}*{1}", videoPage.dimension.width, videoPage.dimension.height), page);
                             if (!isClosed)
                             {
@@ -385,7 +384,7 @@ namespace BilibiliDownloader
                     }
 
                     //更新视频时长
-                    videoDataForUIs[videoDataForUIs.IndexOf(videoData)].Duration = FormatDuration(playUrlData.dash.duration);
+                    videoData.Duration = FormatDuration(playUrlData.dash.duration);
 
                 }
 
@@ -561,7 +560,7 @@ namespace BilibiliDownloader
             if (last == "")
                 return elements[elements.Length - 2];
             else
-                return last.Split('?')[0];
+                return last;
         }
 
         /// <summary>
@@ -613,10 +612,6 @@ namespace BilibiliDownloader
             if (videoData == null)
                 return;
 
-            string bvid = videoData.Bvid;
-            long cid = videoData.Cid;
-            string name = videoData.Name;
-            string duration = videoData.Duration;
             VideoTrack videoTrack = nameComboVideoTrack.SelectedItem as VideoTrack;
             VideoTrack audioTrack = nameComboAudioTrack.SelectedItem as VideoTrack;
             if (videoTrack == null || audioTrack == null || nameComboResolution.SelectedItem == null)
@@ -626,15 +621,15 @@ namespace BilibiliDownloader
             string strFileSize = string.Format("{0}mb", fileSize / 1024f / 1024f);
             selectedVideos.Add(new SelectedVideo()
             {
-                Bvid = bvid,
-                Cid = cid,
-                Name = name,
+                Bvid = videoData.Bvid,
+                Cid = videoData.Cid,
+                Name = videoData.Name,
                 Resolution = (nameComboResolution.SelectedItem as Resolution).description,
                 FrameRate = videoTrack.frameRate,
                 VideoCodec = videoTrack.codecs,
                 AudioCodec = audioTrack.codecs,
                 FileSize = strFileSize,
-                Duration = duration,
+                Duration = videoData.Duration,
                 VideoUrls = videoTrack.urls,
                 AudioUrls = audioTrack.urls
             });
@@ -710,7 +705,7 @@ namespace BilibiliDownloader
                         }
                         long fileSize = videoFileSize + audioFileSize;
                         string strFileSize = string.Format("{0}mb", fileSize / 1024f / 1024f);
-                        selectedVideos[selectedVideos.IndexOf(videoData)].FileSize = strFileSize;
+                        videoData.FileSize = strFileSize;
 
                         Interlocked.Decrement(ref addAllThreadNumber);
                         return;
@@ -748,11 +743,6 @@ namespace BilibiliDownloader
             if (playUrlData == null)
                 return;
 
-            string bvid = videoData.Bvid;
-            long cid = videoData.Cid;
-            string name = videoData.Name;
-            string duration = videoData.Duration;
-            int page = videoData.Page;
             List<PlayUrlDataDashVideo> videos = playUrlData.dash.video, audios = playUrlData.dash.audio;
             int resolutionIndex = playUrlData.accept_quality.FindIndex(it => it == videos[0].id);
             string resolution = playUrlData.accept_description[resolutionIndex];
@@ -770,18 +760,18 @@ namespace BilibiliDownloader
                 {
                     selectedVideos.Add(new SelectedVideo()
                     {
-                        Bvid = bvid,
-                        Cid = cid,
-                        Name = name,
+                        Bvid = videoData.Bvid,
+                        Cid = videoData.Cid,
+                        Name = videoData.Name,
                         Resolution = resolution,
                         FrameRate = videos[0].frameRate,
                         VideoCodec = videos[0].codecs,
                         AudioCodec = audios[0].codecs,
                         FileSize = "N/A",
-                        Duration = duration,
+                        Duration = videoData.Duration,
                         VideoUrls = videoUrls,
                         AudioUrls = audioUrls,
-                        Page = page,
+                        Page = videoData.Page,
                     });
                 });
             }
