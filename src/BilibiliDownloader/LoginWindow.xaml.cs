@@ -47,7 +47,6 @@ namespace BilibiliDownloader {
                     // Polls the login status once per second.
                     Thread.Sleep(1000);
                     Core.entity.LoginInfo loginInfo = Login.GetLoginInfo(loginUrl.data.oauthKey, "https://www.bilibili.com");
-                    string message = loginInfo.message;
                     if (isClosed) break;
                     this.Dispatcher.Invoke(new Action(() => {
                         Console.WriteLine(loginInfo.code.ToString() + "\n" + loginInfo.message + "\n" + loginInfo.url + "\n");

@@ -19,10 +19,8 @@ namespace BilibiliDownloader {
         }
 
         private void InitView() {
-            int downloadThread = Core.Settings.GetDownloadThread();
-            nameDownloadThread.Text = downloadThread.ToString();
-            bool isLiftingOfRegion = Core.Settings.IsLiftingOfRegion();
-            nameLiftingOfRegion.IsChecked = isLiftingOfRegion;
+            nameDownloadThread.Text = Core.Settings.GetDownloadThread().ToString();
+            nameLiftingOfRegion.IsChecked = Core.Settings.IsLiftingOfRegion();
 
         }
 
