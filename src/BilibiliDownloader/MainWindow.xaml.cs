@@ -162,7 +162,6 @@ namespace BilibiliDownloader
             });
             t.IsBackground = true;
             t.Start();
-            return;
         }
 
         /// <summary>
@@ -220,11 +219,9 @@ namespace BilibiliDownloader
                         nameComboResolution.SelectedIndex = 0;
                     });
                 }
-                return;
             });
             t.IsBackground = true;
             t.Start();
-            return;
         }
 
         /// <summary>
@@ -272,11 +269,9 @@ namespace BilibiliDownloader
 
 
                 threadStatus = ThreadStatus.Idle;
-                return;
             });
             t.IsBackground = true;
             t.Start();
-            return;
         }
 
         /// <summary>
@@ -467,10 +462,6 @@ namespace BilibiliDownloader
                     nameComboAudioTrack.SelectedIndex = 0;
                 });
             }
-
-
-
-            return;
         }
         /// <summary>
         /// Keeps the audio tracks as they are and replaces only the video tracks.
@@ -508,9 +499,6 @@ namespace BilibiliDownloader
                     nameComboVideoTrack.SelectedIndex = 0;
                 });
             }
-
-
-            return;
         }
 
         /// <summary>
@@ -708,7 +696,6 @@ namespace BilibiliDownloader
                         videoData.FileSize = strFileSize;
 
                         Interlocked.Decrement(ref addAllThreadNumber);
-                        return;
                     });
                     th.IsBackground = true;
                     th.Start();
@@ -725,12 +712,9 @@ namespace BilibiliDownloader
                 }
 
                 threadStatus = ThreadStatus.Idle;
-
-                return;
             });
             t.IsBackground = true;
             t.Start();
-            return;
         }
 
         /// <summary>
@@ -850,11 +834,9 @@ namespace BilibiliDownloader
                 // Status returns to Idle once every thread has been started, while downloads may
                 // still be running; until they end, downloadThreadNumber keeps another download out.
                 threadStatus = ThreadStatus.Idle;
-                return;
             });
             t.IsBackground = true;
             t.Start();
-            return;
         }
         /// <summary>
         /// Each track is tried from each URL in turn, up to three attempts per URL, until the file
