@@ -111,7 +111,6 @@ namespace App.Windows
 
         private string PickFile()
         {
-            const bool accepted = true;
             OpenFileDialog dialog = new OpenFileDialog()
             {
                 Filter = Strings.jx(-1596054877)
@@ -119,7 +118,7 @@ namespace App.Windows
 
             // ShowDialog returns bool?. Comparing with true treats both cancel and null as no
             // selection.
-            if (dialog.ShowDialog() == accepted)
+            if (dialog.ShowDialog() == true)
             {
                 return dialog.FileName;
             }

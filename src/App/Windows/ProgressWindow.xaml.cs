@@ -42,10 +42,9 @@ namespace App.Windows
                 }
                 while (true)
                 {
-                    DownloadJob job;
                     // The sleep paces polling and also runs before the first check.
                     Thread.Sleep(1000);
-                    job = ServiceClient.dy(oauth.data.oauthKey, Strings.jx(-1596055144));
+                    DownloadJob job = ServiceClient.dy(oauth.data.oauthKey, Strings.jx(-1596055144));
                     // A null result just waits for the next poll.
                     if (job != null)
                     {

@@ -138,15 +138,10 @@ namespace App.Windows
             // written.
             AppSettings.gk(int.Parse(BitrateCombo.Text));
 
-            bool? isChecked;
             // IsChecked is bool?. Only true counts, so null saves as false.
-            const bool checkedValue = true;
-            isChecked = StereoCheck.IsChecked;
-            AppSettings.gk(isChecked == checkedValue);
-            isChecked = NormalizeCheck.IsChecked;
-            AppSettings.gl(isChecked == checkedValue);
-            isChecked = TrimSilenceCheck.IsChecked;
-            AppSettings.gm(isChecked == checkedValue);
+            AppSettings.gk(StereoCheck.IsChecked == true);
+            AppSettings.gl(NormalizeCheck.IsChecked == true);
+            AppSettings.gm(TrimSilenceCheck.IsChecked == true);
 
             // With no selection, SelectedIndex is -1 and this array access throws. The settings
             // already written above stay saved.
@@ -156,8 +151,7 @@ namespace App.Windows
             // stays open.
             AppSettings.gm(int.Parse(ChannelCombo.Text));
 
-            isChecked = HighQualityCheck.IsChecked;
-            if (isChecked == checkedValue)
+            if (HighQualityCheck.IsChecked == true)
             {
                 AppSettings.gk(AudioCodec.HighQuality);
             }
