@@ -37,7 +37,7 @@ namespace App.Windows
                 {
                     Dispatcher.Invoke(() =>
                     {
-                        SpinnerImage.Source = oauth.data.qrcode.CreateSource();
+                        QRCodeImage.Source = oauth.data.qrcode.CreateSource();
                     });
                 }
                 while (true)

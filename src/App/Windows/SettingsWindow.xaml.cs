@@ -12,7 +12,7 @@ namespace App.Windows
     {
         private readonly List<ValueHolder> qualityOptions = new List<ValueHolder>();
         /// <summary>
-        /// Codes in descending order. The SampleRateCombo index is an index into this array, so the
+        /// Codes in descending order. The QualityCombo index is an index into this array, so the
         /// order must match the list built in FillQualityOptions.
         /// </summary>
         private readonly int[] qualityCodes = new int[]
@@ -55,7 +55,7 @@ namespace App.Windows
             // IndexOf returns -1 for a stored code that is not in the array. That leaves the combo
             // with no selection.
             int qualityIndex = qualityCodes.ToList().IndexOf(quality);
-            SampleRateCombo.SelectedIndex = qualityIndex;
+            QualityCombo.SelectedIndex = qualityIndex;
 
             int channels = AppSettings.aaf();
             ChannelCombo.Text = channels.ToString();
@@ -127,9 +127,9 @@ namespace App.Windows
 
             // Assign only after the list is full. List<T> raises no change notifications, so items
             // added later would not appear in the combo.
-            SampleRateCombo.ItemsSource = qualityOptions;
-            SampleRateCombo.DisplayMemberPath = Strings.jx(-1596052909);
-            SampleRateCombo.SelectedValuePath = Strings.jx(-1596052959);
+            QualityCombo.ItemsSource = qualityOptions;
+            QualityCombo.DisplayMemberPath = Strings.jx(-1596052909);
+            QualityCombo.SelectedValuePath = Strings.jx(-1596052959);
         }
 
         private void SaveButton_Click(object sender, RoutedEventArgs e)
@@ -145,7 +145,7 @@ namespace App.Windows
 
             // With no selection, SelectedIndex is -1 and this array access throws. The settings
             // already written above stay saved.
-            AppSettings.gl(qualityCodes[SampleRateCombo.SelectedIndex]);
+            AppSettings.gl(qualityCodes[QualityCombo.SelectedIndex]);
 
             // Throws on non-numeric text. Everything written above stays saved and the window
             // stays open.
