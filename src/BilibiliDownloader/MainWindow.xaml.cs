@@ -342,7 +342,7 @@ namespace BilibiliDownloader
                         {
                             string duration = "N/A";
                             // The episode title is used as the page number only when it parses as
-                            // an integer; otherwise page stays 0.
+                            // an integer; otherwise page is 0.
                             int.TryParse(videoPage.title, out int page);
                             VideoDataForUI videoData = new VideoDataForUI(videoPage.bvid, videoPage.cid, videoPage.share_copy, duration, string.Format("{0}*{1}", videoPage.dimension.width, videoPage.dimension.height), page);
                             if (!isClosed)
